@@ -64,3 +64,5 @@ public static class MelratorFrameWebView {
 		return Melrator.MELRATOR_ERROR_NOT_SUPPORT;
 	}
 }
+
+public delegate void MelratorFrameWebViewButtonCallback(MelratorFrameWebViewHandle handle, string buttonId, IntPtr user);

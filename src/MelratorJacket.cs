@@ -84,3 +84,6 @@ public static class MelratorJacket {
 		return result;
 	}
 }
+
+public enum MelratorJacketType {
+}

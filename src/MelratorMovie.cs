@@ -89,3 +89,9 @@ public static class MelratorMovie {
 		return Melrator.MELRATOR_ERROR_NOT_SUPPORT;
 	}
 }
+
+public enum MelratorMovieLayer {
+}
+
+public enum MelratorMovieLayout {
+}
