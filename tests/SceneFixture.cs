@@ -1,0 +1,37 @@
+using System;
+using System.IO;
+using com.melrator.game;
+using UnityEngine;
+using Xunit;
+
+// One engine, one scene: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+// The example's paths are from the repository's root, as the README's commands run.
+public static class SceneFixture
+{
+	static SceneFixture()
+	{
+		string dir = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(dir, Program.DataDirectory, "prefabs.json"))) {
+			dir = Path.GetDirectoryName(dir);
+		}
+		Directory.SetCurrentDirectory(dir);
+	}
+
+	// The scene as the example builds it, with what native received so far forgotten.
+	public static JsonPlayer Build()
+	{
+		JsonPlayer player = Program.BuildScene();
+		UnityActivity.Messages.Clear();
+		UnityPluginActivity.Commands.Clear();
+		return player;
+	}
+
+	public static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++) {
+			Host.RunFrame();
+		}
+	}
+}
