@@ -244,8 +244,6 @@ public static class MelratorUtils
         bool netAccess = false;
         string[] params_ = new string[3] { cmd, param1, param2 };
         AndroidJavaObject result_test = androidPlugin.CallStatic<AndroidJavaObject>("unityToNativeOutputMessage", androidActivity, params_);
-        // The native result code is read but 0 is always returned, so callers cannot see native
-        // failures.
         int result = result_test.Get<int>("result");
             
         output1 = result_test.Get<string>("resultString1");
@@ -253,7 +251,7 @@ public static class MelratorUtils
         // The Java result object is disposed only after both strings are copied out.
         result_test.Dispose();
 
-        return 0;
+        return result;
     }
 
     public static void attach()
