@@ -21,7 +21,7 @@ public static class Bridge
 		worker.Join();
 		string paymentId;
 		string itemCode;
-		print("main thread: MelratorPurchase.Start", MelratorPurchase.Start("icons", out paymentId, out itemCode), "paymentId=" + paymentId + " itemCode=" + itemCode);
+		print("main thread: MelratorPurchase.Start", MelratorPurchase.Start("icons", out paymentId, out itemCode), "paymentId=" + (paymentId ?? "null") + " itemCode=" + (itemCode ?? "null"));
 	}
 
 	private static void calls()
@@ -29,22 +29,22 @@ public static class Bridge
 		string text;
 		string other;
 		int number;
-		print("Melrator.GetUserNumber", Melrator.GetUserNumber(out text), text);
-		print("MelratorSocial.GetNickname", MelratorSocial.GetNickname(out text), text);
+		print("Melrator.GetUserNumber", Melrator.GetUserNumber(out text), text ?? "null");
+		print("MelratorSocial.GetNickname", MelratorSocial.GetNickname(out text), text ?? "null");
 		Console.WriteLine("Melrator.GetAccessToken -> " + (Melrator.GetAccessToken() ?? "null"));
 		print("Melrator.LaunchStore", Melrator.LaunchStore("app1"), null);
 		print("Melrator.LaunchAppReview", Melrator.LaunchAppReview("app1"), null);
-		print("Melrator.GetAppVersion", Melrator.GetAppVersion(out text), text);
+		print("Melrator.GetAppVersion", Melrator.GetAppVersion(out text), text ?? "null");
 		print("MelratorJacket.RequestNavigateToTop", MelratorJacket.RequestNavigateToTop(), null);
 		print("MelratorJacket.RequestNavigateToMypage", MelratorJacket.RequestNavigateToMypage(), null);
 		print("MelratorJacket.RequestNavigateToCircle", MelratorJacket.RequestNavigateToCircle(), null);
 		print("MelratorJacket.RequestNavigateToUserpage", MelratorJacket.RequestNavigateToUserpage("1002"), null);
 		print("MelratorJacket.RequestNavigateToAppinfo", MelratorJacket.RequestNavigateToAppinfo(), null);
-		print("MelratorPurchase.Start", MelratorPurchase.Start("icons", out text, out other), "paymentId=" + text + " itemCode=" + other);
-		print("MelratorPurchase.StartSetItemId", MelratorPurchase.StartSetItemId("item1", "icons", out text), "paymentId=" + text);
-		print("MelratorPurchase.GetItemList", MelratorPurchase.GetItemList(out text), text);
-		print("MelratorPurchase.GetUserCoinBalance", MelratorPurchase.GetUserCoinBalance(out text), text);
-		print("MelratorPurchase.GetUnmarkedHistory", MelratorPurchase.GetUnmarkedHistory(10, out text), text);
+		print("MelratorPurchase.Start", MelratorPurchase.Start("icons", out text, out other), "paymentId=" + (text ?? "null") + " itemCode=" + (other ?? "null"));
+		print("MelratorPurchase.StartSetItemId", MelratorPurchase.StartSetItemId("item1", "icons", out text), "paymentId=" + (text ?? "null"));
+		print("MelratorPurchase.GetItemList", MelratorPurchase.GetItemList(out text), text ?? "null");
+		print("MelratorPurchase.GetUserCoinBalance", MelratorPurchase.GetUserCoinBalance(out text), text ?? "null");
+		print("MelratorPurchase.GetUnmarkedHistory", MelratorPurchase.GetUnmarkedHistory(10, out text), text ?? "null");
 		print("MelratorPurchase.MarkHistory", MelratorPurchase.MarkHistory("pay1"), null);
 		print("MelratorPurchase.StartItemPurchase", MelratorPurchase.StartItemPurchase("item1", out number), "coinStatus=" + number);
 		MelratorPurchase.ShowTerms();

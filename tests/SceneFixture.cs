@@ -34,4 +34,22 @@ public static class SceneFixture
 			Host.RunFrame();
 		}
 	}
+
+	// As the native app and the example send it.
+	public static void Play(string script)
+	{
+		GameObject.Find("JsonPlayer").SendMessage("Play", "test:" + script);
+	}
+
+	public static void Touch(float x, float y)
+	{
+		Host.Press(x, y);
+		Host.RunFrame();
+	}
+
+	// How many event messages with that tag native received.
+	public static int Sent(string tag)
+	{
+		return UnityActivity.Messages.FindAll(m => m.Contains("\"tag\":\"" + tag + "\"")).Count;
+	}
 }

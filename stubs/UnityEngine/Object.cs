@@ -331,7 +331,8 @@ namespace UnityEngine
 				try {
 					method.Invoke(c, args);
 				} catch (TargetInvocationException e) {
-					throw e.InnerException;
+					// As in Unity, the receiver's exception is logged, not passed to the sender.
+					Console.Error.WriteLine(e.InnerException);
 				}
 			}
 		}
