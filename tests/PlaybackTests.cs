@@ -71,7 +71,7 @@ public class PlaybackTests
 	}
 
 	[Fact]
-	public void StopReturnsToWaitingAndClearsTheScene()
+	public void StopReturnsToWaitingAndSpeedSetsTheTimeScale()
 	{
 		JsonPlayer player = SceneFixture.Build();
 		SceneFixture.Play("""{"path": "example/data/", "scenes": [{"src": "scene1.json"}]}""");
@@ -84,6 +84,8 @@ public class PlaybackTests
 		Assert.Equal(JsonPlayerState.WAITING, player.State);
 		Assert.Null(GameObject.Find("layer1"));
 		Assert.NotNull(GameObject.Find("JsonPlayerOverlayCamera"));
+		player.SetSpeed(2f);
+		Assert.Equal(2f, Time.timeScale);
 	}
 
 	[Fact]

@@ -221,33 +221,21 @@ namespace UnityEngine
 
 	public sealed class WWW : IDisposable
 	{
+		private readonly string url;
 		private readonly byte[] data;
 
-		public string url { get; private set; }
-		public string error { get; private set; }
-
-		// Only local files: file:PATH and file://PATH.
+		// Only local files, file:PATH and file://PATH; no data where there is no such file.
 		public WWW(string url)
 		{
 			this.url = url;
 			string path = url.StartsWith("file://") ? url.Substring(7) : url.StartsWith("file:") ? url.Substring(5) : null;
-			if (path == null) {
-				error = "unsupported URL " + url;
-				return;
-			}
-			try {
+			if (path != null && File.Exists(path)) {
 				data = File.ReadAllBytes(path);
-			} catch (Exception e) {
-				error = e.Message;
 			}
 		}
 
 		public bool isDone {
 			get { return true; }
-		}
-
-		public byte[] bytes {
-			get { return data; }
 		}
 
 		public Texture2D texture {
@@ -361,11 +349,6 @@ namespace UnityEngine
 	{
 		public float time;
 		public float speed = 1f;
-		public AnimationClip clip { get; internal set; }
-
-		public float length {
-			get { return clip.length; }
-		}
 	}
 
 	// Plays its clip once from the object's first frame in the scene, calling the clip's events
@@ -387,7 +370,6 @@ namespace UnityEngine
 			get {
 				if (state == null && clip != null) {
 					state = new AnimationState();
-					state.clip = clip;
 				}
 				return state;
 			}

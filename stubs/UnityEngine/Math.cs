@@ -64,11 +64,6 @@ namespace UnityEngine
 			return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
 		}
 
-		public static Vector3 operator *(Vector3 a, float d)
-		{
-			return new Vector3(a.x * d, a.y * d, a.z * d);
-		}
-
 		public override string ToString()
 		{
 			System.Globalization.CultureInfo c = System.Globalization.CultureInfo.InvariantCulture;
@@ -181,7 +176,6 @@ namespace UnityEngine
 	public struct RaycastHit
 	{
 		public Transform transform;
-		public Vector3 point;
 		public float distance;
 	}
 

@@ -96,7 +96,7 @@ namespace UnityEngine
 			bool builtIn = source.GetType().Assembly == typeof(Object).Assembly;
 			for (Type t = source.GetType(); t != typeof(Component) && t != null; t = t.BaseType) {
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (!builtIn && (!field.IsPublic || field.IsNotSerialized)) {
+					if (!builtIn && (!field.IsPublic || field.IsDefined(typeof(NonSerializedAttribute), false))) {
 						continue;
 					}
 					object value = field.GetValue(source);
@@ -190,10 +190,6 @@ namespace UnityEngine
 
 		public Transform transform {
 			get { return ownTransform; }
-		}
-
-		public GameObject gameObject {
-			get { return this; }
 		}
 
 		public bool activeSelf {

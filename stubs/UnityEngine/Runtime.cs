@@ -93,7 +93,6 @@ namespace UnityEngine
 					hit = true;
 					hitInfo.transform = c.transform;
 					hitInfo.distance = distance;
-					hitInfo.point = ray.origin + ray.direction * distance;
 				}
 			}
 			return hit;
