@@ -106,10 +106,7 @@ namespace UnityEngine
 				return;
 			}
 			try {
-				object result = method.Invoke(b, null);
-				if (result is IEnumerator) {
-					startCoroutine(b, (IEnumerator)result);
-				}
+				method.Invoke(b, null);
 			} catch (TargetInvocationException e) {
 				// As in Unity, an exception ends this call only; the frame goes on.
 				Console.Error.WriteLine(e.InnerException);
@@ -228,10 +225,6 @@ namespace UnityEngine
 					continue;
 				}
 				if (co.waitingFor is WaitForSeconds && Time.time < co.resumeTime) {
-					continue;
-				}
-				Coroutine inner = co.waitingFor as Coroutine;
-				if (inner != null && !inner.done) {
 					continue;
 				}
 				WWW www = co.waitingFor as WWW;
