@@ -710,6 +710,9 @@ public class JsonPlayer : MonoBehaviour
 
 	private void addRefTextureCache()
 	{
+		if(this.sceneList == null) {
+			return;
+		}
 		foreach (object sceneObj in this.sceneList) {
 			if(sceneObj is IDictionary) {
 				IDictionary sceneDic = (IDictionary)sceneObj;
@@ -738,6 +741,9 @@ public class JsonPlayer : MonoBehaviour
 
 	private void prefetchTextureCache()
 	{
+		if(this.sceneList == null) {
+			return;
+		}
 		foreach (object sceneObj in this.sceneList) {
 			if(sceneObj is IDictionary) {
 				IDictionary sceneDic = (IDictionary)sceneObj;
@@ -1430,6 +1436,10 @@ public class JsonPlayer : MonoBehaviour
 					return false;
 				}
 				TextureCacheEntry textureCache = GetTextureCache((String)setMaterialsDic[setMaterialsKey]);
+				if(textureCache == null) {
+					MelratorUtils.Log("invalid setMaterials replacement");
+					return false;
+				}
 				mr.material.mainTexture = textureCache.texture;
 				mr.material.mainTextureOffset = textureCache.textureOffset;
 				mr.material.mainTextureScale = textureCache.textureScale;
@@ -1811,6 +1821,9 @@ public class JsonPlayer : MonoBehaviour
 	}
 	private Byte[] loadBytes(String path)
 	{
+		if(!File.Exists(path)) {
+			return null;
+		}
 		//from filepath
 		FileStream fs = new FileStream (path, System.IO.FileMode.Open, FileAccess.Read);
 		BinaryReader r = new BinaryReader (fs);

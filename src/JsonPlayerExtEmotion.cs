@@ -244,7 +244,7 @@ public class JsonPlayerExtEmotion : JsonPlayerExt
 
             WWW www = new WWW(url);
             yield return www;
-            if(null == www) {
+            if(null == www || www.error != null) {
                 yield break;
             }
 
@@ -336,6 +336,8 @@ public class JsonPlayerExtEmotion : JsonPlayerExt
 
     // 各テキスト、オブジェクト等をセットする
     private void setupObjects() {
+        // A load still waiting from an earlier Load is stopped, so one coroutine fills the slots.
+        StopCoroutine( "loadAllTextureCoroutine");
         StartCoroutine( "loadAllTextureCoroutine");
     }
 

@@ -208,11 +208,15 @@ public class JsonPlayerExtEyeAnime : JsonPlayerExt
 
         WWW www = new WWW(url);
         yield return www;
-        if(null == www) {
+        if(null == www || www.error != null) {
             yield break;
         }
 
         GameObject origin = GameObject.Find(this.objectNameArray[objectNumber]);
+        // An overlay kept from an earlier page in this slot is replaced, not left behind.
+        if(this.eyeAnimeObjArray[objectNumber] != null){
+            Destroy(this.eyeAnimeObjArray[objectNumber]);
+        }
         this.eyeAnimeObjArray[objectNumber] = Instantiate(origin) as GameObject;
 
         Component comp = this.eyeAnimeObjArray[objectNumber].GetComponent("Animation");

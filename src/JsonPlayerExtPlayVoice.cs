@@ -158,8 +158,9 @@ public class JsonPlayerExtPlayVoice : JsonPlayerExt
     public override void StartScene()
     {
         state = PlayState.NONE;
-        // Stops the previous page's voice and hides its icon before this page's tags load.
-        // voiceOverObject must already exist, so MelratorStart has to run first.
+        // Stops the previous page's voice, and its download, and hides its icon before this
+        // page's tags load. voiceOverObject must already exist, so MelratorStart has to run first.
+        StopCoroutine("playSoundCoroutine");
         if (audioSource.isPlaying)
         {
             audioSource.Stop();

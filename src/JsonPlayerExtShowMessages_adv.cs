@@ -247,7 +247,7 @@ public class JsonPlayerExtShowMessages_adv : JsonPlayerExt {
 					                             windowObject.transform.localPosition.z);
 					windowObject.transform.localPosition = winpos;
 				}
-				else if(windowObject.transform.localPosition.y < -1){
+				else if(windowObject.transform.localPosition.y <= -1){
 					Vector3 windowPos = new Vector3(windowObject.transform.localPosition.x,
 					                                -1,
 					                                windowObject.transform.localPosition.z);
@@ -614,6 +614,7 @@ public class JsonPlayerExtShowMessages_adv : JsonPlayerExt {
 		currentLineIndex = 0;
 		for( int numLine = 0 ; numLine < displayText.Length ; numLine++ ){
 			displayText[numLine] = string.Empty;
+			displayCurrent[numLine] = 0;
 		}
 		scrolling = false;
 		scrollOffset = 0f;

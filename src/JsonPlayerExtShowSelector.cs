@@ -77,8 +77,25 @@ public class JsonPlayerExtShowSelector : JsonPlayerExt {
             }
             return true;
         }
+        /// <summary>
+        /// Destroys the items and switches that were created; the references stay until Initialize.
+        /// </summary>
         public void ItemDestroy()
         {
+            if (mSelectorItem != null)
+            {
+                for (int i = 0; i < mSelectorItem.Length; ++i)
+                {
+                    GameObject.Destroy(mSelectorItem[i]);
+                }
+            }
+            if (mSelectorSwitch != null)
+            {
+                for (int i = 0; i < mSelectorSwitch.Length; ++i)
+                {
+                    GameObject.Destroy(mSelectorSwitch[i]);
+                }
+            }
         }
     }
 
@@ -467,8 +484,7 @@ public class JsonPlayerExtShowSelector : JsonPlayerExt {
     }
 
     /// <summary>
-    /// Clears the references held for the previous run; the objects themselves are not destroyed
-    /// here.
+    /// Destroys the objects of the previous run and clears their references.
     /// </summary>
     override public void StartPlayer()
     {
@@ -476,6 +492,7 @@ public class JsonPlayerExtShowSelector : JsonPlayerExt {
         mReady = false;
         mSelectedTimeLeft = 0;
 
+        mGameObject.ItemDestroy();
         mGameObject.Initialize();
     }
 
@@ -484,17 +501,15 @@ public class JsonPlayerExtShowSelector : JsonPlayerExt {
     }
 
     /// <summary>
-    /// Destroys the item objects left from a completed choice; switch objects are not destroyed
-    /// here.
+    /// Destroys the item and switch objects left from a completed choice, so the next selector
+    /// creates its own.
     /// </summary>
     override public void StartScene()
     {
         if (mCompleted && mGameObject.IsEnable())
         {
-            for (int i = 0; i < mGameObject.mSelectorItem.Length; ++i)
-            {
-                GameObject.Destroy(mGameObject.mSelectorItem[i]);
-            }
+            mGameObject.ItemDestroy();
+            mGameObject.Initialize();
         }
     }
 
@@ -657,6 +672,7 @@ public class JsonPlayerExtShowSelector : JsonPlayerExt {
         mSelectedTimeLeft = 0;
 
         // Confirm whether the function is enabled
+        mFunction = false;
         for (int i = 0; i < mItems; ++i)
         {
             if (mItemName[i] != string.Empty)

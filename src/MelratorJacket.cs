@@ -47,7 +47,7 @@ public static class MelratorJacket {
 	// Transition request to the my page
 	public static int RequestNavigateToMypage() {
 		MelratorUtils.attach();
-		int result = MelratorUtils.UnityToNativeMessage("jacketNavigateToTop", null, null);
+		int result = MelratorUtils.UnityToNativeMessage("jacketNavigateToMypage", null, null);
 		MelratorUtils.detach();
 		return result;
 	}

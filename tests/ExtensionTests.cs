@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -42,6 +43,26 @@ public class ExtensionTests
 	}
 
 	[Fact]
+	public void MessageWindowEmptiesItsLinesOnAnEmptySet()
+	{
+		SceneFixture.Build();
+		SceneFixture.Play("""{"scenes": [{"duration": 60, "ext": [{"cmd": "showMessages_adv", "list": [{"set": "Hi"}, {"set": ""}]}]}]}""");
+		SceneFixture.Frames(80);
+
+		Assert.Equal(string.Empty, line(0));
+	}
+
+	[Fact]
+	public void MessageWindowGoesOnAfterAWindowDownWhileItIsDown()
+	{
+		SceneFixture.Build();
+		SceneFixture.Play("""{"scenes": [{"duration": 60, "ext": [{"cmd": "showMessages_adv", "list": [{"WindowDown": true}, {"set": "Hi"}]}]}]}""");
+		SceneFixture.Frames(100);
+
+		Assert.Equal("Hi", line(0));
+	}
+
+	[Fact]
 	public void VoicePlaysAtThePlayerVolumeAndSkipModeStopsIt()
 	{
 		JsonPlayer player = SceneFixture.Build();
@@ -59,6 +80,16 @@ public class ExtensionTests
 		SceneFixture.Touch(10, 10);
 		SceneFixture.Frames(1);
 		Assert.False(voice.isPlaying);
+	}
+
+	[Fact]
+	public void VoiceOfAPageLeftBeforeItsDownloadIsNotPlayed()
+	{
+		JsonPlayer player = SceneFixture.Build();
+		SceneFixture.Play("""{"scenes": [{"duration": 0.01, "ext": [{"cmd": "playVoice", "voice": "example/data/voice1.wav"}]}, {"duration": 60}]}""");
+		SceneFixture.Frames(2);
+
+		Assert.False(player.GetComponent<AudioSource>().isPlaying);
 	}
 
 	[Fact]
@@ -112,6 +143,7 @@ public class ExtensionTests
 			{"path": "example/data/", "scenes": [
 			 {"src": "scene1.json", "duration": 0.5, "ext": [{"cmd": "showEyeAnime", "chara1": "example/data/eye.png"}]},
 			 {"duration": 0.5},
+			 {"duration": 0.5, "ext": [{"cmd": "showEyeAnime", "chara1": "example/data/eye.png"}]},
 			 {"duration": 60, "setMaterials": {"layer1": "bg2.png"}}]}
 			""");
 		SceneFixture.Frames(3);
@@ -119,6 +151,9 @@ public class ExtensionTests
 
 		SceneFixture.Frames(10);
 		Assert.NotNull(GameObject.Find("layer1_eye"));
+		// The same character again: one overlay, not two.
+		SceneFixture.Frames(10);
+		Assert.Equal(1, GameObject.Find("layer1").transform.Cast<Transform>().Count(t => t.name == "layer1_eye"));
 		SceneFixture.Frames(10);
 		Assert.Null(GameObject.Find("layer1_eye"));
 	}

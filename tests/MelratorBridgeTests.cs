@@ -84,14 +84,16 @@ public class MelratorCallTests
 	}
 
 	[Fact]
-	public void LaunchStoreAndNavigateToUserpageSendTheirCommands()
+	public void LaunchStoreAndNavigationsSendTheirCommands()
 	{
 		SceneFixture.Build();
 		Melrator.LaunchStore("app1");
 		MelratorJacket.RequestNavigateToUserpage("1002");
+		MelratorJacket.RequestNavigateToMypage();
 		Assert.Equal(new string[][] {
 			new string[] { "launchStore", "app1", null },
 			new string[] { "jacketNavigateToUser", "1002", null },
+			new string[] { "jacketNavigateToMypage", null, null },
 		}, UnityPluginActivity.Commands);
 	}
 }

@@ -59,6 +59,16 @@ public class PlaybackTests
 	}
 
 	[Fact]
+	public void MaterialThatIsNoFileEndsInError()
+	{
+		JsonPlayer player = SceneFixture.Build();
+		SceneFixture.Play("""{"path": "example/data/", "scenes": [{"src": "scene1.json", "setMaterials": {"layer2": "missing.png"}}]}""");
+
+		Assert.Equal(1, SceneFixture.Sent("error"));
+		Assert.Equal(JsonPlayerState.COMPLETED, player.State);
+	}
+
+	[Fact]
 	public void TextThatIsNoJsonObjectCompletesRightAfterResult()
 	{
 		JsonPlayer player = SceneFixture.Build();

@@ -118,4 +118,37 @@ public class TouchTests
 		Assert.Equal(0, SceneFixture.Sent("select"));
 		Assert.Equal(1f, GameObject.Find("item1").renderer.material.color.a);
 	}
+
+	[Fact]
+	public void SelectorOfANextSceneShowsItsOwnItemsAndCompletesWithNoNames()
+	{
+		SceneFixture.Build();
+		SceneFixture.Play("""
+			{"scenes": [{"duration": 0.1, "ext": [{"cmd": "showSelector", "items": 2, "name": ["yes", "no"], "text": ["Yes", "No"]}]},
+			 {"duration": 0.1, "ext": [{"cmd": "showSelector", "items": 2, "name": ["", ""], "text": ["A", "B"]}]}]}
+			""");
+		SceneFixture.Frames(1);
+		SceneFixture.Touch(320, 549);
+		SceneFixture.Frames(2);
+
+		Assert.Equal("A", GameObject.Find("item0").transform.FindChild("text").GetComponent<TextMesh>().text);
+		SceneFixture.Frames(3);
+		Assert.Equal(1, SceneFixture.Sent("complete"));
+	}
+
+	[Fact]
+	public void SelectorObjectsAreNotLeftBehindByARestart()
+	{
+		SceneFixture.Build();
+		string script = selector.Replace("NAMES", "\"yes\", \"no\"");
+		SceneFixture.Play(script);
+		SceneFixture.Frames(1);
+		Transform selectorObject = GameObject.Find("JsonPlayerExtShowSelector").transform;
+		int shown = selectorObject.childCount;
+
+		SceneFixture.Play(script);
+		SceneFixture.Frames(1);
+
+		Assert.Equal(shown, selectorObject.childCount);
+	}
 }

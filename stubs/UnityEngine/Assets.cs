@@ -238,6 +238,11 @@ namespace UnityEngine
 			get { return true; }
 		}
 
+		// Null once the file was read.
+		public string error {
+			get { return data == null ? "Couldn't open file " + url : null; }
+		}
+
 		public Texture2D texture {
 			get {
 				Texture2D tex = new Texture2D(0, 0);

@@ -201,6 +201,15 @@ namespace UnityEngine
 			return co;
 		}
 
+		internal static void stopCoroutines(MonoBehaviour owner, string methodName)
+		{
+			foreach (Coroutine co in coroutines) {
+				if (co.owner == owner && co.methodName == methodName) {
+					co.done = true;
+				}
+			}
+		}
+
 		private static void step(Coroutine co)
 		{
 			if (!co.routine.MoveNext()) {

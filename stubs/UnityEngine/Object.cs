@@ -452,7 +452,15 @@ namespace UnityEngine
 				return null;
 			}
 			object[] args = method.GetParameters().Length == 1 ? new object[] { value } : new object[0];
-			return StartCoroutine((IEnumerator)method.Invoke(this, args));
+			Coroutine co = StartCoroutine((IEnumerator)method.Invoke(this, args));
+			co.methodName = methodName;
+			return co;
+		}
+
+		// Stops this behaviour's coroutines that were started by that method name.
+		public void StopCoroutine(string methodName)
+		{
+			Host.stopCoroutines(this, methodName);
 		}
 	}
 
@@ -558,6 +566,7 @@ namespace UnityEngine
 	{
 		internal readonly MonoBehaviour owner;
 		internal readonly IEnumerator routine;
+		internal string methodName;
 		internal object waitingFor;
 		internal int yieldedFrame;
 		internal float resumeTime;
