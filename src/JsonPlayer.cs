@@ -462,7 +462,7 @@ public class JsonPlayer : MonoBehaviour
 			overlayCameraObject.name = overlayCameraObjectName;
 		}
 		if(overlayCamera == null) {
-			overlayCamera = (Camera)overlayCameraObject.GetComponent<Camera>();
+			overlayCamera = overlayCameraObject.GetComponent<Camera>();
 			overlayCamera.name = overlayCameraName;
 			overlayCamera.transform.parent = transform;
 		}
@@ -473,7 +473,7 @@ public class JsonPlayer : MonoBehaviour
 			overlayGuiCameraObject.name = overlayGuiCameraObjectName;
 		}
 		if(overlayGuiCamera == null) {
-			overlayGuiCamera = (Camera)overlayGuiCameraObject.GetComponent<Camera>();
+			overlayGuiCamera = overlayGuiCameraObject.GetComponent<Camera>();
 			overlayGuiCamera.name = overlayGuiCameraName;
 			overlayGuiCamera.transform.parent = transform;
 		}
@@ -901,7 +901,7 @@ public class JsonPlayer : MonoBehaviour
 		freezeScreenCameraObject = new GameObject(freezeScreenCameraObjectName);
 		freezeScreenCameraObject.AddComponent(typeof(Camera));
 		freezeScreenCameraObject.AddComponent(typeof(GUILayer));
-		freezeScreenCamera = (Camera)freezeScreenCameraObject.GetComponent<Camera>();
+		freezeScreenCamera = freezeScreenCameraObject.GetComponent<Camera>();
 		freezeScreenCamera.name = freezeScreenCameraName;
 		freezeScreenCamera.clearFlags = CameraClearFlags.Depth;
 		freezeScreenCamera.cullingMask = int.MinValue;
@@ -1114,7 +1114,6 @@ public class JsonPlayer : MonoBehaviour
 	private bool loadScene()
 	{
 		//シーン定義取得
-		IList sceneList = this.sceneList;
 		object scene = sceneList[this.sceneIndex++];
 		if(!(scene is IDictionary)) {
 			MelratorUtils.Log("invalid scene object");

@@ -145,12 +145,11 @@ public class JsonPlayerExtPlayBGM : JsonPlayerExt
 
     public override bool Load(System.Collections.IDictionary dic) {
         Debug.Log("BgmLoad");
-        string BgmTag = jsonTagBgm;
         // Without a "bgm" key nothing is sent to the player, and bgmIndex keeps its earlier value.
-        if(dic.Contains(BgmTag))
+        if(dic.Contains(jsonTagBgm))
         {
             // The current bgmIndex is passed as the fallback value for GetDoubleSafe.
-            bgmIndex = MelratorUtils.GetDoubleSafe (dic[BgmTag], bgmIndex);
+            bgmIndex = MelratorUtils.GetDoubleSafe (dic[jsonTagBgm], bgmIndex);
             // jsonPlayer is assigned only in MelratorStart, so this requires MelratorStart to have run
             // before Load.
             jsonPlayer.EventMessageLoadBgm(bgmIndex);

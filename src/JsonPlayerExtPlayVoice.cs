@@ -331,9 +331,6 @@ public class JsonPlayerExtPlayVoice : JsonPlayerExt
             yield break;
         }
 
-        GameObject audioGameObject = jsonPlayer.gameObject;
-
-
         if (audioSource != null)
         {
             audioSource.clip = ac;

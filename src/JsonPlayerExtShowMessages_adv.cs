@@ -539,7 +539,7 @@ public class JsonPlayerExtShowMessages_adv : JsonPlayerExt {
 			// Starts at y = -1, the hidden end of the slide. Scale zero lets the pixelInset from
 			// layoutGUIComponents alone give its size.
 			windowObject.AddComponent(typeof(GUITexture));
-			windowObject.guiTexture.texture = (Texture)WindowTexture;
+			windowObject.guiTexture.texture = WindowTexture;
 			// 親を登録して
 			windowObject.transform.parent = transform;
 			// 位置を初期化して

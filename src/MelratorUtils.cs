@@ -74,7 +74,7 @@ public static class MelratorUtils
         
         // Ratio of screen aspect to virtual aspect, e.g. 1920x1080 screen against 1280x720 virtual
         // gives 0.5625 / 0.5625 = 1.0.
-        float scaling = screenHeight / screenWidth / ((float)virtualHeight / (float)virtualWidth);
+        float scaling = screenHeight / screenWidth / (virtualHeight / virtualWidth);
         
         return scaling;
     }
@@ -191,7 +191,7 @@ public static class MelratorUtils
         }
 
         string str = (string)value;
-        string[] vstr = str.Split(',');;
+        string[] vstr = str.Split(',');
         if (vstr.Length != 3) {
             return Vector3.zero;
         }
@@ -241,7 +241,6 @@ public static class MelratorUtils
     }
 
     public static int UnityToNativeOutputMessage(string cmd, out string output1, out string output2, string param1, string param2) {
-        bool netAccess = false;
         string[] params_ = new string[3] { cmd, param1, param2 };
         AndroidJavaObject result_test = androidPlugin.CallStatic<AndroidJavaObject>("unityToNativeOutputMessage", androidActivity, params_);
         int result = result_test.Get<int>("result");
