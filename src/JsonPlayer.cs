@@ -904,7 +904,7 @@ public class JsonPlayer : MonoBehaviour
 		freezeScreenCamera = freezeScreenCameraObject.GetComponent<Camera>();
 		freezeScreenCamera.name = freezeScreenCameraName;
 		freezeScreenCamera.clearFlags = CameraClearFlags.Depth;
-		freezeScreenCamera.cullingMask = int.MinValue;
+		freezeScreenCamera.cullingMask = 1 << JsonPlayer.FreezeScreenCameraLayer;
 		freezeScreenCamera.depth = 100.0f;
 		freezeScreenCamera.transform.parent = transform;
 

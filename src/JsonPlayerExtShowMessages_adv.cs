@@ -27,9 +27,6 @@ public class JsonPlayerExtShowMessages_adv : JsonPlayerExt {
 	private const string windowObjectName = "JsonPlayerExtShowMessagesAdvWindow";
 	private const string waitingCursorObjectName = "JsonPlayerExtShowMessagesAdvWaitingCursor";
 
-	/// <summary>
-	/// Must match the culling mask built in setupObjects.
-	/// </summary>
 	private const int textCameraLayer = 27;
 
 	private const int numLines = 3;
@@ -492,9 +489,7 @@ public class JsonPlayerExtShowMessages_adv : JsonPlayerExt {
 			// A 1x1 pixel placeholder until layoutGUIComponents sets the real rect.
 			textCamera.pixelRect = new Rect( 0f, 0f, 1f, 1f );
 
-			// Must equal textCameraLayer, because the mask draws only that layer.
-			int cameraLayerIndex = 27;
-			textCamera.cullingMask = 1 << cameraLayerIndex;
+			textCamera.cullingMask = 1 << textCameraLayer;
 
 			textCamera.transform.parent = transform;
 

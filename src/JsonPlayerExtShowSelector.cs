@@ -291,7 +291,7 @@ public class JsonPlayerExtShowSelector : JsonPlayerExt {
             // object hit
             string itemStr = hit.transform.gameObject.name;
             // character judge
-            return Int32.Parse(itemStr.Substring(4));
+            return Int32.Parse(itemStr.Substring(mSelectorItemNamePrefix.Length));
         }
         else
         {
