@@ -1218,34 +1218,34 @@ public class JsonPlayer : MonoBehaviour
 				//Unity5対応/名前の先頭に"所定の桁数で記載されているソート順名"が付与されているため除去する
 				String sortKeyText = string.Format("{0:0000}", objectListPos);
 				objectListPos++;
-				String name2;
+				String objectName;
 				if(name.StartsWith(sortKeyText)) {
-					name2 = name.Substring(sortKeyText.Length);
+					objectName = name.Substring(sortKeyText.Length);
 				} else {
-					name2 = name;
+					objectName = name;
 				}
 
 				//このオブジェクトをBillBoard化
 				bool billboard = false;
-				if(billboardSet.Contains(name2) ) {
+				if(billboardSet.Contains(objectName) ) {
 					billboard = true;
 				}
 				//オブジェクト検索とインスタンス化とカメラ検索
-				UnityEngine.Object textureObj = sceneAssetBundle.Load(name, typeof(GameObject));
-				if(textureObj == null) {
+				UnityEngine.Object prefabObj = sceneAssetBundle.Load(name, typeof(GameObject));
+				if(prefabObj == null) {
 					MelratorUtils.Log("cannot load " + name);
 					return false;
 				}
-				GameObject o = (GameObject)Instantiate(textureObj);
+				GameObject o = (GameObject)Instantiate(prefabObj);
 				setupShader(o);
-				o.name = name2;
+				o.name = objectName;
 				//オブジェクトの保持（stopで開放）
 				List<GameObject> goList = null;
-				if (!sceneObjects.ContainsKey(name2)) {
+				if (!sceneObjects.ContainsKey(objectName)) {
 					goList = new List<GameObject>();
-					sceneObjects[name2] = goList;
+					sceneObjects[objectName] = goList;
 				} else {
-					goList = sceneObjects[name2];
+					goList = sceneObjects[objectName];
 				}
 				goList.Add(o);
 				if(billboard) {

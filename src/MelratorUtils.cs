@@ -242,13 +242,13 @@ public static class MelratorUtils
 
     public static int UnityToNativeOutputMessage(string cmd, out string output1, out string output2, string param1, string param2) {
         string[] params_ = new string[3] { cmd, param1, param2 };
-        AndroidJavaObject result_test = androidPlugin.CallStatic<AndroidJavaObject>("unityToNativeOutputMessage", androidActivity, params_);
-        int result = result_test.Get<int>("result");
+        AndroidJavaObject resultObject = androidPlugin.CallStatic<AndroidJavaObject>("unityToNativeOutputMessage", androidActivity, params_);
+        int result = resultObject.Get<int>("result");
             
-        output1 = result_test.Get<string>("resultString1");
-        output2 = result_test.Get<string>("resultString2");
+        output1 = resultObject.Get<string>("resultString1");
+        output2 = resultObject.Get<string>("resultString2");
         // The Java result object is disposed only after both strings are copied out.
-        result_test.Dispose();
+        resultObject.Dispose();
 
         return result;
     }
