@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 4, 6 and 7: the message window, voice and BGM, flash and the overlays.
+// The message window, voice and BGM, flash and the overlays.
 public class ExtensionTests
 {
 	private static string line(int n)

@@ -3,7 +3,7 @@ using com.melrator.game;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1, 2 and 8: start-up, playing a scene script, scene sound.
+// Start-up, playing a scene script, scene sound.
 public class PlaybackTests
 {
 	[Fact]

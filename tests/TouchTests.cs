@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 3 and 5: touch to advance, skip, auto-next and the selector. Screen points are those of
+// Touch to advance, skip, auto-next and the selector. Screen points are those of
 // example/data's objects on the example's 640x960 screen.
 public class TouchTests
 {
